@@ -35,6 +35,8 @@ public class VertretungsplanManager : MonoBehaviour
     public GameObject vertretungsplanScreen; // for load animator purposes
     public VerticalLayoutGroup scrollviewLayoutGroupPrefab_vertretungsplan;
     public ScrollRect ScrollView_Vertretungsplan;
+    // The plan's address up to the day; the day's code and ".xml" follow, e.g. pMo.xml.
+    public string vertretungsplanUrl = "https://substitutions.example/plan/p";
 
     //  Todays vertetungsplan is loaded
     public static bool vertretungsplanIsLoaded = false; 
@@ -131,11 +133,11 @@ public class VertretungsplanManager : MonoBehaviour
         // Wochentag that is requested
         string wochentagKürzel;
         // morgen uses tomorrow's date; any other value uses the first two letters of the enum
-        // name.
+        // name, the first in upper case, e.g. montag gives "Mo".
         if (wochentag == Wochentage.morgen)
             wochentagKürzel = weekDaysEng[DateTime.Today.AddDays(1).DayOfWeek.ToString().Remove(3)];
         else
-            wochentagKürzel = wochentag.ToString().Remove(2);
+            wochentagKürzel = char.ToUpper(wochentag.ToString()[0]) + wochentag.ToString().Substring(1, 1);
 
         // KEIN VERTRETUNGSPLAN AN WOCHENENDE
         if (wochentagKürzel == "Sa" || wochentagKürzel == "So")
@@ -144,7 +146,7 @@ public class VertretungsplanManager : MonoBehaviour
 
         // Saturday and Sunday were replaced by Monday above. Example: on Friday tomorrow is "Sa",
         // so pMo.xml is loaded.
-        string url = "https://substitutions.example/plan/p" + wochentagKürzel + ".xml";
+        string url = vertretungsplanUrl + wochentagKürzel + ".xml";
         string filepath = Application.dataPath + "Vertretungsplan.xml"; // download path
 
 
@@ -365,14 +367,14 @@ public class VertretungsplanManager : MonoBehaviour
         if (wochentag == Wochentage.morgen)
             wochentagKürzel = weekDaysEng[DateTime.Today.AddDays(1).DayOfWeek.ToString().Remove(3)];
         else
-            wochentagKürzel = wochentag.ToString().Remove(2);
+            wochentagKürzel = char.ToUpper(wochentag.ToString()[0]) + wochentag.ToString().Substring(1, 1);
 
         // KEIN VERTRETUNGSPLAN AN WOCHENENDE
         if (wochentagKürzel == "Sa" || wochentagKürzel == "So")
             wochentagKürzel = "Mo";
 
 
-        string url = "https://substitutions.example/plan/p" + wochentagKürzel + ".xml";
+        string url = vertretungsplanUrl + wochentagKürzel + ".xml";
 
         System.Diagnostics.Process.Start(url);
     }
