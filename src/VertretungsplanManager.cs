@@ -147,7 +147,7 @@ public class VertretungsplanManager : MonoBehaviour
         // Saturday and Sunday were replaced by Monday above. Example: on Friday tomorrow is "Sa",
         // so pMo.xml is loaded.
         string url = vertretungsplanUrl + wochentagKürzel + ".xml";
-        string filepath = Application.dataPath + "Vertretungsplan.xml"; // download path
+        string filepath = Path.Combine(Application.dataPath, "Vertretungsplan.xml"); // download path
 
 
 
@@ -290,6 +290,9 @@ public class VertretungsplanManager : MonoBehaviour
                 if (changes == 0)
                 {
                     TextMeshProUGUI subtitleKeineÄnderungen = Instantiate(txt_vertretungsplan_keineänderungen, scrollviewLayoutGroup_vertretungsplan.transform);
+                    // The text is cloned from txt_vertretungsplan_keineänderungen, which the end of
+                    // the last load switched off if that plan had changes.
+                    subtitleKeineÄnderungen.enabled = true;
                     subtitleKeineÄnderungen.color = AppearanceManager.SetColor(Color.black, Color.white);
                 }
             }
@@ -326,7 +329,7 @@ public class VertretungsplanManager : MonoBehaviour
 
 
         // Wenn keine änderungen
-        if (änderungen.Length == 0)
+        if (changes == 0)
             txt_vertretungsplan_keineänderungen.enabled = true;
         else
             txt_vertretungsplan_keineänderungen.enabled = false;

@@ -10,7 +10,7 @@ public class VertretungsplanTests : SceneTests
 
     VertretungsplanManager plan => scene.vertretungsplan;
 
-    string[] Liste() => plan.ScrollView_Vertretungsplan.content.gameObject.GetComponentsInChildren<TMP_Text>().Select(t => t.text).ToArray();
+    string[] Liste() => plan.ScrollView_Vertretungsplan.content.gameObject.GetComponentsInChildren<TMP_Text>().Where(t => t.enabled).Select(t => t.text).ToArray();
 
     // Tomorrow's plan; Saturday and Sunday give Monday's.
     static string Morgen => new[] { "Mo", "Mo", "Di", "Mi", "Do", "Fr", "Mo" }[(int)DateTime.Today.AddDays(1).DayOfWeek];
@@ -29,6 +29,7 @@ public class VertretungsplanTests : SceneTests
                              "5a", "4", "----", "----", "----", "entfällt",
                              "Zusätzliche Informationen", "Fuss " + Morgen + "\n" }, Liste());
         Assert.False(plan.txt_loadingFailed.enabled);
+        Assert.False(plan.txt_vertretungsplan_keineänderungen.enabled);
         Assert.True(VertretungsplanManager.vertretungsplanIsLoaded);
     }
 
@@ -36,7 +37,7 @@ public class VertretungsplanTests : SceneTests
     public void NoMatchingRowShowsTheNoChangesText()
     {
         WritePlans("6c|3|Bio|Weber|R012|");
-        Run("SaveKlasse 5a", "LoadVertretungsplan false");
+        Run("SaveKlasse 6c", "LoadVertretungsplan false", "SaveKlasse 5a", "LoadVertretungsplan false");
         Assert.Equal(new[] { plan.txt_vertretungsplan_keineänderungen.text, "Zusätzliche Informationen", "Fuss " + Morgen + "\n" }, Liste());
     }
 
