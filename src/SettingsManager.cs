@@ -254,7 +254,7 @@ public class SettingsManager : MonoBehaviour
             bt_english.GetComponentInChildren<TextMeshProUGUI>().color = colorSelected;
             bt_english.enabled = false;
             bt_english.GetComponent<Image>().color = colorSelected;
-;        }
+        }
 
         // Texts already produced by SetText keep their previous language; only later SetText calls
         // see the new value.
