@@ -178,7 +178,6 @@ public class VertretungsplanManager : MonoBehaviour
 
 
         //  VERTRETUNGSPLAN DISPLAY
-        string änderungen = "";
         string klasse = "";
         string stunde = "";
         string fach = "";
@@ -263,23 +262,23 @@ public class VertretungsplanManager : MonoBehaviour
 
                         // Texts are matched by object name, case-insensitively. A name containing
                         // two keys gets the later key's value.
-                        foreach (TMP_Text children in currentField.GetComponentsInChildren<TMP_Text>())
+                        foreach (TMP_Text child in currentField.GetComponentsInChildren<TMP_Text>())
                         {
-                            if (children.gameObject.name.ToLower().Contains("klasse"))
-                                children.text = klasse;
-                            if (children.gameObject.name.ToLower().Contains("stunde"))
-                                children.text = stunde;
-                            if (children.gameObject.name.ToLower().Contains("fach"))
-                                children.text = fach;
-                            if (children.gameObject.name.ToLower().Contains("lehrer"))
-                                children.text = lehrer;
-                            if (children.gameObject.name.ToLower().Contains("raum"))
-                                children.text = raum;
-                            if (children.gameObject.name.ToLower().Contains("info"))
-                                children.text = info;
+                            if (child.gameObject.name.ToLower().Contains("klasse"))
+                                child.text = klasse;
+                            if (child.gameObject.name.ToLower().Contains("stunde"))
+                                child.text = stunde;
+                            if (child.gameObject.name.ToLower().Contains("fach"))
+                                child.text = fach;
+                            if (child.gameObject.name.ToLower().Contains("lehrer"))
+                                child.text = lehrer;
+                            if (child.gameObject.name.ToLower().Contains("raum"))
+                                child.text = raum;
+                            if (child.gameObject.name.ToLower().Contains("info"))
+                                child.text = info;
 
 
-                            children.color = AppearanceManager.SetColor(Color.black, Color.white);
+                            child.color = AppearanceManager.SetColor(Color.black, Color.white);
                         }
 
                         changes++;
